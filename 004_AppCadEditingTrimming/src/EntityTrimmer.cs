@@ -29,7 +29,7 @@ namespace App.CadEditing.Trimming
                         // The spline is swapped for its trimmed polyline only after a successful
                         // trim.
                         Image.RemoveEntity(entityToTrim);
-                        CommitEntity(buf);
+                        AddEntity(buf);
                         return true;
                     }
                     return false;

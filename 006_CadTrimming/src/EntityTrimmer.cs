@@ -12,24 +12,24 @@ namespace CadTrimming
             switch (entityToTrim.EntType)
             {
                 case EntityType.Line:
-                    return TrimEntity(entityToTrim as CADLine, mousePoint);
+                    return TrimCurve(entityToTrim as CADLine, mousePoint);
                 case EntityType.Polyline:
                 case EntityType.LWPolyline:
-                    return TrimPoly(entityToTrim as CADPolyLine, mousePoint);
+                    return TrimPolyline(entityToTrim as CADPolyLine, mousePoint);
                 case EntityType.Circle:
                 case EntityType.Arc:
-                    return TrimEntity(entityToTrim as CADCircle, mousePoint);
+                    return TrimCurve(entityToTrim as CADCircle, mousePoint);
                 case EntityType.Spline:
                     // Splines are trimmed as a converted polyline because only lines, polylines
                     // and circles have trim paths here.
                     CADPolyLine poly = Tool.ConvertSplineToPoly(entityToTrim as CADSpline);
-                    PreparePoly(poly);
-                    if (TrimPoly(poly, mousePoint))
+                    PrepareEntity(poly);
+                    if (TrimPolyline(poly, mousePoint))
                     {
                         // The spline is removed only after its polyline copy trims successfully;
                         // on failure the spline stays.
-                        cadImage.RemoveEntity(entityToTrim);
-                        FixPoly(poly);
+                        Image.RemoveEntity(entityToTrim);
+                        AddEntity(poly);
                         return true;
                     }
                     return false;

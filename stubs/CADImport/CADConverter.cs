@@ -112,7 +112,8 @@ namespace CADImport
 				entity.Handle = ++maxHandle;
 			else if (entity.Handle > maxHandle)
 				maxHandle = entity.Handle;
-			afq.Entities.Add(entity);
+			if (!afq.Entities.Contains(entity))
+				afq.Entities.Add(entity);
 			CADGroup group = entity as CADGroup;
 			if (entity is CADLayout)
 				group = ((CADLayout)entity).PaperSpaceBlock;

@@ -28,6 +28,13 @@ namespace CADImport
 			return new CADViewPort { Handle = handle, MSpaceCenter = box.Center, PSpaceCenter = box.Center, PSpaceHeight = height, PSpaceWidth = width, MSpaceHeight = height };
 		}
 
+		/// <summary>Takes an entity out of its layout.</summary>
+		public void RemoveEntity(CADEntity entity)
+		{
+			foreach (CADLayout layout in Layouts)
+				layout.Entities.Remove(entity);
+			Converter.afq.Entities.Remove(entity);
+		}
 	}
 
 	/// <summary>Base of the exports: holds the drawing as awu.</summary>

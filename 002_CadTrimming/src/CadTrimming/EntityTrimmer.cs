@@ -1,4 +1,5 @@
 using CADImport;
+using Professional = CADImport.Professional;
 
 namespace CadTrimming
 {
@@ -15,22 +16,22 @@ namespace CadTrimming
             switch (entityToTrim.EntType)
             {
                 case EntityType.Line:
-                    return Trim(entityToTrim as CADLine, mousePoint);
+                    return TrimCurve(entityToTrim as CADLine, mousePoint);
                 case EntityType.Polyline:
                 case EntityType.LWPolyline:
-                    return Trim(entityToTrim as CADPolyLine, mousePoint);
+                    return TrimPolyline(entityToTrim as CADPolyLine, mousePoint);
                 case EntityType.Circle:
                 case EntityType.Arc:
-                    return Trim(entityToTrim as CADCircle, mousePoint);
+                    return TrimCurve(entityToTrim as CADCircle, mousePoint);
                 case EntityType.Spline:
                     var poly = Professional.Tool.ConvertSplineToPoly(entityToTrim as CADSpline);
-                    PreparePolyToTrim(poly);
+                    PrepareEntity(poly);
                     // The spline is replaced only when the cut succeeds. On failure, the drawing
                     // keeps the original spline and the converted polyline is never added.
-                    if (Trim(poly, mousePoint))
+                    if (TrimPolyline(poly, mousePoint))
                     {
-                        m_Image.RemoveEntity(entityToTrim);
-                        AddEntities(poly);
+                        Image.RemoveEntity(entityToTrim);
+                        AddEntity(poly);
                         return true;
                     }
                     return false;

@@ -1,4 +1,5 @@
 using CADImport;
+using Professional = CADImport.Professional;
 
 namespace App.CadEditing
 {
@@ -34,13 +35,13 @@ namespace App.CadEditing
                     // A spline is cut through a polyline converted from it, since TrimPolyline
                     // takes a polyline.
                     CADPolyLine crvNew = Professional.Tool.ConvertSplineToPoly(entityToTrim as CADSpline);
-                    LoadEntity(crvNew);
+                    PrepareEntity(crvNew);
 
                     // The spline is swapped for the trimmed polyline only when the cut succeeds;
                     // otherwise it stays in the drawing and false is returned.
                     if (TrimPolyline(crvNew, mousePoint))
                     {
-                        image.RemoveEntity(entityToTrim);
+                        Image.RemoveEntity(entityToTrim);
                         AddEntity(crvNew);
 
                         return true;

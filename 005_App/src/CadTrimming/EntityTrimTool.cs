@@ -13,13 +13,13 @@ namespace CadTrimming
 		switch (entityToTrim.EntType)
 		{
 				case EntityType.Line:
-					return this.TrimSegment(entityToTrim as CADLine, mousePoint);
+					return this.TrimCurve(entityToTrim as CADLine, mousePoint);
 				case EntityType.Polyline:
 				case EntityType.LWPolyline:
 					return TrimPolyline(entityToTrim as CADPolyLine, mousePoint);
 				case EntityType.Circle:
 				case EntityType.Arc:
-					return this.TrimSegment(entityToTrim as CADCircle, mousePoint);
+					return this.TrimCurve(entityToTrim as CADCircle, mousePoint);
 				case EntityType.Spline:
 				{
 					CADPolyLine polyline = Tool.ConvertSplineToPoly(entityToTrim as CADSpline);
@@ -28,7 +28,7 @@ namespace CadTrimming
 					// the polyline is never added and the spline stays.
 					if (TrimPolyline(polyline, mousePoint))
 					{
-						this.CadImage.RemoveEntity(entityToTrim);
+						this.Image.RemoveEntity(entityToTrim);
 						AddEntity(polyline);
 						return true;
 					}
