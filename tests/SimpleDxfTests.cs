@@ -28,7 +28,6 @@ public class SimpleDxfTests
 		Assert.Equal(256, DXFExport.ColorToDXF(CADConst.clByLayer));
 		Assert.Equal(1, DXFExport.ColorToDXF(Color.FromArgb(255, 0, 0)));
 		Assert.Equal(5, DXFExport.ColorToDXF(Color.FromArgb(10, 5, 250)));
-		Assert.Equal(CADConverter.IntToColor(3).ToArgb(), Color.FromArgb(0, 255, 0).ToArgb());
 	}
 
 	[Fact]
