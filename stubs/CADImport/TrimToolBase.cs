@@ -67,13 +67,9 @@ namespace CADImport
 			double pick = Norm(Angle(circle.Point, mousePoint) - start);
 			if (arc == null)
 			{
-				cuts = cuts.Distinct().OrderBy(a => a).ToList();
-				if (cuts.Count < 2)
+				double keepStart, keepEnd;
+				if (!Rest(cuts, pick, out keepStart, out keepEnd))
 					return false;
-				// The picked piece lies between two neighbouring crossings (cyclically); the rest is kept.
-				int k = cuts.FindLastIndex(a => a <= pick);
-				double keepEnd = k < 0 ? cuts[cuts.Count - 1] : cuts[k];
-				double keepStart = k < 0 || k == cuts.Count - 1 ? cuts[0] : cuts[k + 1];
 				CADArc rest = new CADArc { Point = circle.Point, Radius = circle.Radius, StartParam = keepStart, EndParam = keepEnd };
 				CopyProperties(circle, rest);
 				Image.RemoveEntity(circle);
@@ -125,12 +121,9 @@ namespace CADImport
 			}
 			if (closed)
 			{
-				cuts = cuts.Select(s => s >= n - Eps ? 0 : s).Distinct().OrderBy(s => s).ToList();
-				if (cuts.Count < 2)
+				double keepStart, keepEnd;
+				if (!Rest(cuts.Select(s => s >= n - Eps ? 0 : s).ToList(), pick, out keepStart, out keepEnd))
 					return false;
-				int k = cuts.FindLastIndex(s => s <= pick);
-				double keepEnd = k < 0 ? cuts[cuts.Count - 1] : cuts[k];
-				double keepStart = k < 0 || k == cuts.Count - 1 ? cuts[0] : cuts[k + 1];
 				SetPoints(polyline, Part(points, keepStart, keepEnd < keepStart ? keepEnd + n : keepEnd, n));
 				polyline.Closed = false;
 				return true;
@@ -179,6 +172,20 @@ namespace CADImport
 				if (c > pick && c < to)
 					to = c;
 			}
+			return true;
+		}
+
+		/// <summary>On a closed curve: the rest that is kept, from the crossing after the picked piece
+		/// round to the crossing before it; false with fewer than two crossings.</summary>
+		private static bool Rest(List<double> cuts, double pick, out double keepStart, out double keepEnd)
+		{
+			cuts = cuts.Distinct().OrderBy(c => c).ToList();
+			keepStart = keepEnd = 0;
+			if (cuts.Count < 2)
+				return false;
+			int k = cuts.FindLastIndex(c => c <= pick);
+			keepEnd = k < 0 ? cuts[cuts.Count - 1] : cuts[k];
+			keepStart = k < 0 || k == cuts.Count - 1 ? cuts[0] : cuts[k + 1];
 			return true;
 		}
 
