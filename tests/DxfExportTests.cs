@@ -9,13 +9,7 @@ using Xunit;
 
 public class DxfExportTests
 {
-	static CADPolyLine Poly(EntityType kind, params double[] xy)
-	{
-		var poly = new CADPolyLine(kind);
-		for (int i = 0; i < xy.Length; i += 2)
-			poly.Entities.Add(new CADVertex { Point = new DPoint(xy[i], xy[i + 1], 0) });
-		return poly;
-	}
+	static CADPolyLine Poly(EntityType kind, params double[] xy) => TrimTests.Poly(kind, false, xy);
 
 	[Fact]
 	public void DrawingIsExportedWithItsRecords()

@@ -9,7 +9,7 @@ public class TrimTests
 	readonly CADImage image = new CADImage();
 	CADBlock Model => image.Layouts[0].PaperSpaceBlock;
 
-	static CADPolyLine Poly(EntityType kind, bool closed, params double[] xy)
+	internal static CADPolyLine Poly(EntityType kind, bool closed, params double[] xy)
 	{
 		var poly = new CADPolyLine(kind) { Closed = closed };
 		for (int i = 0; i < xy.Length; i += 2)
