@@ -47,9 +47,10 @@ static class Program
 		Console.WriteLine("006 EntityTrimmer, spline at (10, -6): " + new Trim006::CadTrimming.EntityTrimmer(image, cutter).Trim(spline, P(10, -6)));
 
 		string drawing = Path.Combine(folder, "drawing.dxf");
+		CADtoDXF export = new CADtoDXF(image, version);
 		using (FileStream stream = File.Create(drawing))
-			new CADtoDXF(image, version).SaveToStream(stream);
-		Console.WriteLine("Wrote " + drawing + " (" + version + ")");
+			export.SaveToStream(stream);
+		Console.WriteLine("Wrote " + drawing + " (" + export.Version + ")");
 
 		DXFLine figure = new DXFLine { StartPoint = new DXFPoint(0, 0, 0), EndPoint = new DXFPoint(4, 2, 0) };
 		DXFLine moved = (DXFLine)figure.Clone();
