@@ -128,4 +128,44 @@ public class DxfExportTests
 		Assert.Equal(9, marks.Count);
 		Assert.Equal(new[] { "50", "137.5", "315" }, new[] { marks[0].Get(10), marks[0].Get(20), marks[0].Get(50) });
 	}
+
+	[Fact]
+	public void CustomPropertyTagIsTheKey()
+	{
+		var image = new CADImage();
+		image.Converter.DWGPROPS = new DWGProps();
+		image.Converter.DWGPROPS.Other.Add("Client", "Acme");
+		var dxf = Dxf.Export(image, DWGVersion.ACR2004);
+		string After(string name) => dxf[dxf.FindIndex(p => p.Value == name) + 1].Value;
+		Assert.Equal("Client", After("$CUSTOMPROPERTYTAG"));
+		Assert.Equal("Acme", After("$CUSTOMPROPERTY"));
+	}
+
+	[Fact]
+	public void FlatHatchesCloseEachBoundaryAtItsFirstPoint()
+	{
+		var image = new CADImage();
+		var hatch = new FlatHatch();
+		hatch.Counts.AddRange(new[] { 1, 3, 1, 3, 0 });
+		foreach (double x in new double[] { 0, 10 })
+			hatch.Points.AddRange(new[] { new CAD2DPoint(x, 0), new CAD2DPoint(x + 4, 0), new CAD2DPoint(x, 3) });
+		image.Layouts[0].PaperSpaceBlock.AddEntity(hatch);
+		var hatches = Dxf.Entities(Dxf.Export(image), "HATCH");
+		Assert.Equal(2, hatches.Count);
+		var starts = hatches[1].Where(p => p.Key == 10).Skip(1).Select(p => p.Value);
+		var ends = hatches[1].Where(p => p.Key == 11).Select(p => p.Value);
+		Assert.Equal(new[] { "10", "14", "10" }, starts);
+		Assert.Equal(new[] { "14", "10", "10" }, ends);
+	}
+
+	[Fact]
+	public void MultilineWithoutStyleRefersToTheWrittenStandardStyle()
+	{
+		var image = new CADImage();
+		image.Layouts[0].PaperSpaceBlock.AddEntity(new CADMLine());
+		var dxf = Dxf.Export(image);
+		string style = Dxf.Entities(dxf, "MLINE").Single().Get(340);
+		int at = dxf.FindIndex(p => p.Key == 0 && p.Value == "MLINESTYLE");
+		Assert.Equal(style, dxf[at + 1].Value);
+	}
 }

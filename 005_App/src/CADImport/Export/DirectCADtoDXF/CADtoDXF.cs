@@ -227,7 +227,7 @@ namespace CADImport.Export.DirectCADtoDXF
             if (countMLstyles == 0)
 			{
 				// make default
-				IDMLStyleDic = WriteRecord("STANDARD", NextHandle(), false);
+				IDMLStyleDic = WriteRecord("STANDARD", defaultMLineStyleHandle != 0 ? defaultMLineStyleHandle : NextHandle(), false);
 				// An owner of 0 means no 330 group is written for this default style.
 				WriteRecord("MLINESTYLE", "MlineStyle", IDMLStyleDic, 0);
 				WriteString(2, "STANDARD");
@@ -1232,12 +1232,12 @@ namespace CADImport.Export.DirectCADtoDXF
 			{
 				if (props.Other.Keys[i] != string.Empty)
 				{
-					WriteString(9, CustomPropertyVar);
+					WriteString(9, CustomPropertyTagVar);
 					WriteString(1, props.Other.Keys[i]);
 				}
 				if (props.Other.Values[i] != string.Empty)
 				{
-					WriteString(9, CustomPropertyTagVar);
+					WriteString(9, CustomPropertyVar);
 					WriteString(1, props.Other.Values[i]);
 				}
 			}
@@ -2148,7 +2148,7 @@ namespace CADImport.Export.DirectCADtoDXF
 			// Counts is a flat list: a boundary count, then one point count for each boundary,
 			// repeated for each hatch. The inner reads move i forward, and a boundary count of 0
 			// ends the list.
-			for (int i = 0; i < cADFlatHatch.Counts.Count; i++)
+			for (int i = 0; i < cADFlatHatch.Counts.Count; )
 			{
 				int vl = cADFlatHatch.Counts[i];
 				i++;
@@ -2174,7 +2174,7 @@ namespace CADImport.Export.DirectCADtoDXF
 					}
 					WriteInt16(72, 1);
 					WritePoint2D(10, cADFlatHatch.GetXY(KP + cid - 1));
-					WritePoint2D(11, cADFlatHatch.GetXY(KP + 1));
+					WritePoint2D(11, cADFlatHatch.GetXY(KP));
 					WriteInt16(97, 0);
 
 					// KP moves through GetXY by each boundary's point count, so points are shared
@@ -2375,14 +2375,13 @@ namespace CADImport.Export.DirectCADtoDXF
 					WriteDouble(463, 0);
 					Color cClolorE;
 					Color cEndColor = cADGradient.Color;
-					// The colours are rebuilt from their R, G and B parts, so alpha is dropped
-					// before ToArgb.
+					// The colours are written as 24-bit RGB, without alpha.
 					cClolorE = Color.FromArgb(cEndColor.R, cADGradient.Color.G, cADGradient.Color.B);
-					WriteInt16(421, cClolorE.ToArgb());
+					WriteInt16(421, cClolorE.ToArgb() & 0xFFFFFF);
 					WriteDouble(463, 1);
 					Color cStartColor = cADGradient.GradientColor;
 					cClolorE = Color.FromArgb(cStartColor.R, cADGradient.GradientColor.G, cADGradient.GradientColor.B);
-					WriteInt16(421, cClolorE.ToArgb());
+					WriteInt16(421, cClolorE.ToArgb() & 0xFFFFFF);
 					WriteString(470, cADGradient.GradientName);
 				}
 			}
@@ -3127,7 +3126,8 @@ namespace CADImport.Export.DirectCADtoDXF
 				CADEntity style = null;
 				CADGroup mlineSection = awu.Converter.GetSection(ConvSection.MLine);
 				// Without its own style, the multiline refers to the drawing's STANDARD style when
-				// there is one. Otherwise it refers to a new handle with no entries.
+				// there is one. Otherwise it refers to one new handle with no entries, which
+				// WriteObjects gives the STANDARD style it makes up when there are no styles.
 				if (mlineSection is CADTable && ((CADTable)mlineSection).cor.TryGetValue("STANDARD", out style))
 				{
 					WriteString(2, style.EntName);
@@ -3136,7 +3136,8 @@ namespace CADImport.Export.DirectCADtoDXF
 				}
 				else
 				{
-					defaultMLineStyleHandle = NextHandle();
+					if (defaultMLineStyleHandle == 0)
+						defaultMLineStyleHandle = NextHandle();
 					WriteString(2, "STANDARD");
 					WriteHex16(340, defaultMLineStyleHandle);
 					entriesCount = 0;
