@@ -23,7 +23,7 @@ namespace App.Cgm
 
 		public const int maxintatom = 49152;
 
-		public const double cnstA4Width = 105;
+		public const double cnstA4Width = 210;
 
 		public const double cnstA4Height = 297;
 

@@ -17,7 +17,7 @@ namespace Cgm
 		public const	int		maxintatom			= 49152;
 
 		public const	double	DivUpdateProgress	= 30;
-		public const	double	cnstA4Width			= 105;
+		public const	double	cnstA4Width			= 210;
 		public const	double	cnstA4Height		= 297;
 		/// <summary>
 		/// Divisor is 1/16384 (2^-14), so a raw fixed-point value of 16384 scales to 1.0.

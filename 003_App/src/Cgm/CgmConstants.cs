@@ -38,7 +38,7 @@ namespace App.Cgm
 		/// <summary>
 		/// A4 width of paper
 		/// </summary>
-		public const double cnstA4Width = 105;
+		public const double cnstA4Width = 210;
 		
 		/// <summary>
 		/// A4 height of paper

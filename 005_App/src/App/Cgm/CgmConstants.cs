@@ -8,7 +8,7 @@ namespace App.Cgm
         public const double DivUpdateProgress = 30;
         public const int cnstMaxWord = 32704;
         public const int maxintatom = 49152;
-        public const double cnstA4Width = 105.0f;
+        public const double cnstA4Width = 210.0f;
         public const double cnstA4Height = 297.0f;
         /// <summary>
         /// Equals 1/16384 (2^-14), so a raw fixed-point value of 16384 scales to 1.0.

@@ -18,7 +18,7 @@ namespace App.Cgm
 
 		public static readonly string cnstFormat5;
 
-		public const double cnstA4Width = 105.0;
+		public const double cnstA4Width = 210.0;
 
 		public const double cnstA4Height = 297.0;
 
