@@ -1,9 +1,4 @@
 using System;
-using System.Drawing;
-using System.Drawing.Imaging;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using CADImport.Export.SimpleCADtoDXF;
 
 namespace CADImport.Export.SimpleCADtoDXF
 {
