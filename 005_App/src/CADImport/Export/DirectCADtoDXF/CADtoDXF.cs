@@ -160,8 +160,7 @@ namespace CADImport.Export.DirectCADtoDXF
 				// NextHandle is called only after every section is written, so the seed is larger
 				// than every handle used in the file.
 				sw.BaseStream.Seek(Index, SeekOrigin.Begin);
-				string SCurrent = string.Format("{0}", NextHandle().ToString("X16"));
-				WriteString(5, SCurrent);
+				WriteString(5, NextHandle().ToString("X16"));
 			}
 		}
 
@@ -308,8 +307,7 @@ namespace CADImport.Export.DirectCADtoDXF
 				KeyValuePair<ulong, ab.hd> xRec = LObjRec[iR];
 				if (xRec.Value.cnl == 0)
 				{
-					KeyValuePair<ulong, ab.hd> yRec = LObjRec[iR];
-					if (yRec.Value.cnp == SpecialType.Dictionary)
+					if (xRec.Value.cnp == SpecialType.Dictionary)
 					{
 						LObjRec.RemoveAt(iR);
 						break;
@@ -355,10 +353,9 @@ namespace CADImport.Export.DirectCADtoDXF
 		#region  WriteRecordObj
         private ulong WriteRecord(string name, ulong handle, bool hardOwner = false)
         {
-            ulong tmpHandle = handle;
 			WriteString(3, name);
-			WriteHex16(Convert.ToInt32(hardOwner) == 0 ? 350 : 360, tmpHandle);
-			return tmpHandle;
+			WriteHex16(hardOwner ? 360 : 350, handle);
+			return handle;
 		}
 
 		private ulong WriteRecord(CADEntity cADEntity, bool hardOwner = false)
@@ -368,10 +365,9 @@ namespace CADImport.Export.DirectCADtoDXF
 
 		private ulong WriteRecord(string type, string subclass, ulong tmpHandle, ulong ownerHandle = 0)
 		{
-			ulong nHandle = tmpHandle;
-			WriteRecord(type, nHandle, ownerHandle);
+			WriteRecord(type, tmpHandle, ownerHandle);
 			StartRecordSubClass(subclass);
-			return nHandle;
+			return tmpHandle;
 		}
 
 		private ulong WriteDicRecord(ulong tmpHandle, ulong ownerHandle = 0)
@@ -1345,18 +1341,17 @@ namespace CADImport.Export.DirectCADtoDXF
 
 		private void WriteBlockRecord(CADBlock block, string name)
 		{
-            CADBlock tmpBlock = block;
-            if (tmpBlock == null)
-                tmpBlock = emptyBlock;
+            if (block == null)
+                block = emptyBlock;
 			WriteString(0, BlockRecordName);
 			ulong nid;
             // One handle per block is kept in blokTable, so a block's BLOCK_RECORD and every later
             // reference to it (GetHandle) use the same value. A null block maps to the shared
             // emptyBlock.
-            if (!blokTable.TryGetValue(tmpBlock, out nid))
+            if (!blokTable.TryGetValue(block, out nid))
 			{
                 nid = NextHandle();
-                blokTable.Add(tmpBlock, nid);
+                blokTable.Add(block, nid);
 			}
 			WriteHex16(5, nid);
 			StartRecordSubClass("SymbolTableRecord");
@@ -1475,8 +1470,7 @@ namespace CADImport.Export.DirectCADtoDXF
 		private void WriteDouble(int v, double d)
 		{
 			WriteTag(v);
-			string sd = d.ToString(CADConst.fta);
-			sw.WriteLine(sd);
+			sw.WriteLine(d.ToString(CADConst.fta));
 		}
 
 		private void WriteTableRecord(CADEntity entity, string iteml, string type, string name, int flag)
@@ -1507,8 +1501,7 @@ namespace CADImport.Export.DirectCADtoDXF
 		private void WriteInt16(int v, int Value)
 		{
 			WriteTag(v);
-			string sValue = Value.ToString();
-			sw.WriteLine(sValue);
+			sw.WriteLine(Value.ToString());
 		}
 
 		private void WriteEntity(CADEntity value, ulong owner)
@@ -1591,7 +1584,7 @@ namespace CADImport.Export.DirectCADtoDXF
 			string s;
 			for (int i = 0; i < value.Length; i++)
 			{
-				if (!(value[i].ToString() != CADConst.fqs))
+				if (value[i].ToString() == CADConst.fqs)
 				{
 					s = astr.Substring(i, 2).ToUpper();
 					if (s[1] == 'U')
@@ -1611,7 +1604,7 @@ namespace CADImport.Export.DirectCADtoDXF
 			// This counts the 250-character chunks that go before the last piece. A 600-character
 			// value gives ceil(2.4) - 1 = 2 chunks plus the rest. A value of 250 characters or
 			// fewer gives 0 chunks, and an empty value gives -1, so the loop does not run.
-			int curStr = (int)Math.Ceiling((double)sValue.Length / (double)MaxTextLength) - 1;
+			int curStr = (int)Math.Ceiling((double)sValue.Length / MaxTextLength) - 1;
 			for (int i = 0; i < curStr; i++)
 			{
 				// Chunks are cut from the collapsed text. Each escape sequence counts as one
@@ -1797,7 +1790,7 @@ namespace CADImport.Export.DirectCADtoDXF
 			WriteString(1002, "{");
 			WriteInt16(1070, 176);
 			WriteInt16(1070, GetACICodeOrRGB(cADPlotEntity.DimlineColor));
-			ulong ret; ret = GetHandle(cADPlotEntity.Style);
+			ulong ret = GetHandle(cADPlotEntity.Style);
 			if (ret > 0)
 			{
 				WriteInt16(1070, 340);
@@ -2010,12 +2003,10 @@ namespace CADImport.Export.DirectCADtoDXF
 			WritePoint(210, acObject.cnw);
 			WritePoint(11, acObject.cnx);
 			WriteInt16(71, acObject.cny);
-			int iFlag = Convert.ToInt32(acObject.cnz);
-			WriteInt16(72, iFlag);
+			WriteInt16(72, Convert.ToInt32(acObject.cnz));
 			if (acObject.cnz)
 				WriteDouble(40, acObject.coa);
-			iFlag = Convert.ToInt32(acObject.cob);
-			WriteInt16(73, iFlag);
+			WriteInt16(73, Convert.ToInt32(acObject.cob));
 			if (acObject.cob)
 				WriteDouble(41, acObject.coc);
 			WriteMatrix3(acObject.cod);
@@ -2248,12 +2239,7 @@ namespace CADImport.Export.DirectCADtoDXF
 				WriteDouble(45, cADViewport.MSpaceHeight);
 				WriteDouble(51, cADViewport.ViewTwistAngle);
 				WriteInt16(90, cADViewport.Flags);
-				ulong frozID;
-				frozID = GetHandle(cADViewport.GetBoundary(awu.Converter));
-				if (frozID > 0)
-					WriteHex16(340, frozID);
-				else
-					WriteHex16(340, 0UL);
+				WriteHex16(340, GetHandle(cADViewport.GetBoundary(awu.Converter)));
 			}
 			else
 			{
@@ -2279,8 +2265,7 @@ namespace CADImport.Export.DirectCADtoDXF
 		{
 			bool bFlagGr = false;
 			CADCurvePolygon cADCurve = cADPolygon as CADCurvePolygon;
-			bool bFlagMP = false;
-			bFlagMP = (cADPolygon as CADMPolygon != null);
+			bool bFlagMP = cADPolygon is CADMPolygon;
 			WritePlotEntity(cADPolygon);
 			if (cADPolygon is CADCurvePolygon)
 			{
@@ -2373,15 +2358,10 @@ namespace CADImport.Export.DirectCADtoDXF
 					WriteDouble(462, 1);
 					WriteInt16(453, 2);	// two colors
 					WriteDouble(463, 0);
-					Color cClolorE;
-					Color cEndColor = cADGradient.Color;
 					// The colours are written as 24-bit RGB, without alpha.
-					cClolorE = Color.FromArgb(cEndColor.R, cADGradient.Color.G, cADGradient.Color.B);
-					WriteInt16(421, cClolorE.ToArgb() & 0xFFFFFF);
+					WriteInt16(421, cADGradient.Color.ToArgb() & 0xFFFFFF);
 					WriteDouble(463, 1);
-					Color cStartColor = cADGradient.GradientColor;
-					cClolorE = Color.FromArgb(cStartColor.R, cADGradient.GradientColor.G, cADGradient.GradientColor.B);
-					WriteInt16(421, cClolorE.ToArgb() & 0xFFFFFF);
+					WriteInt16(421, cADGradient.GradientColor.ToArgb() & 0xFFFFFF);
 					WriteString(470, cADGradient.GradientName);
 				}
 			}
@@ -2576,9 +2556,8 @@ namespace CADImport.Export.DirectCADtoDXF
 			WriteDouble(1040, cADLeader.ArrowScale);
 			WriteInt16(1070, 41);
 			WriteDouble(1040, cADLeader.ArrowSize);
-			ulong nblockID;
 			// The arrow-block override is added only when the block has a registered handle.
-			nblockID = GetHandle(cADLeader.Insert.Block);
+			ulong nblockID = GetHandle(cADLeader.Insert.Block);
 			if (nblockID > 0)
 			{
 				WriteInt16(1070, 341);
@@ -2696,9 +2675,7 @@ namespace CADImport.Export.DirectCADtoDXF
 			WritePlotEntity(cADMText);
 			WritePoint(10, cADMText.Point);
 			WriteDouble(40, cADMText.Height);
-			string cADMTextStr;
-            cADMTextStr = GetEncodedText(cADMText);
-			WriteLongString(3, cADMTextStr);
+			WriteLongString(3, GetEncodedText(cADMText));
 			WriteDouble(50, cADMText.Angle);
 			WriteDouble(41, cADMText.RectWidth);
 			if (cADMText.Style != null)
@@ -2733,9 +2710,7 @@ namespace CADImport.Export.DirectCADtoDXF
 			else
 				WritePoint(10, cADText.Point);
 			WriteDouble(40, cADText.Height);
-			string cADTextStr;
-            cADTextStr = GetEncodedText(cADText);
-            WriteString(1, cADTextStr);
+			WriteString(1, GetEncodedText(cADText));
 			WriteDouble(50, cADText.Rotation);
 			WriteDouble(41, cADText.csd);
 			WriteDouble(51, cADText.ObliqueAngle);
