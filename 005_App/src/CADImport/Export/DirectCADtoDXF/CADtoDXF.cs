@@ -35,14 +35,14 @@ namespace CADImport.Export.DirectCADtoDXF
 
 		internal CADBlock watermarkBlock;
 		private int ownerTag;
-		private ulong lhandl;
+		private ulong lastHandle;
 		private CADBlock emptyBlock;
 		private ulong defaultMLineStyleHandle;
 		private bool hasActiveViewport;
 		private bool isPaperSpace;
 		private StreamWriter sw;
 		private string dxfComment = "Created in CAD .NET, a product by Example Vendor Ltd. www.vendor.example";
-		private Dictionary<CADBlock, ulong> blokTable = new Dictionary<CADBlock, ulong>();
+		private Dictionary<CADBlock, ulong> blockHandles = new Dictionary<CADBlock, ulong>();
 		private DWGVersion version = DWGVersion.ACR2000;
 
 		public DWGVersion Version
@@ -67,7 +67,7 @@ namespace CADImport.Export.DirectCADtoDXF
 		public CADtoDXF(CADImage img) : base(img)
 		{
 			ownerTag = 5;
-			lhandl = awu.Converter.MaxHandle;
+			lastHandle = awu.Converter.MaxHandle;
             int lic = Protection.bnh;
             if (lic < 1 || img.sg || Protection.bnp == string.Empty)
             {
@@ -88,7 +88,7 @@ namespace CADImport.Export.DirectCADtoDXF
 			: base(img)
 		{
 			ownerTag = 5;
-			lhandl = awu.Converter.MaxHandle;
+			lastHandle = awu.Converter.MaxHandle;
             int lic = Protection.bnh;
             if (lic < 1 || img.sg || Protection.bnp == string.Empty)
             { 
@@ -110,7 +110,7 @@ namespace CADImport.Export.DirectCADtoDXF
 
 		#region  SaveToFile
 
-		/// <summary>Saves curren drawing as dxf file to stream.</summary>
+		/// <summary>Saves current drawing as dxf file to stream.</summary>
 		/// <param name="wr">target stream.</param>
 		public override void SaveToStream(System.IO.Stream wr)
 		{
@@ -144,8 +144,8 @@ namespace CADImport.Export.DirectCADtoDXF
 
 		internal ulong NextHandle()
 		{
-			lhandl += 1;
-			return lhandl;
+			lastHandle += 1;
+			return lastHandle;
 		}
 
 		private void WriteEOF(long Index)
@@ -363,22 +363,22 @@ namespace CADImport.Export.DirectCADtoDXF
 			return WriteRecord(cADEntity.EntName, cADEntity.Handle, hardOwner);
 		}
 
-		private ulong WriteRecord(string type, string subclass, ulong tmpHandle, ulong ownerHandle = 0)
+		private ulong WriteRecord(string type, string subclass, ulong handle, ulong ownerHandle = 0)
 		{
-			WriteRecord(type, tmpHandle, ownerHandle);
+			WriteRecord(type, handle, ownerHandle);
 			StartRecordSubClass(subclass);
-			return tmpHandle;
+			return handle;
 		}
 
-		private ulong WriteDicRecord(ulong tmpHandle, ulong ownerHandle = 0)
+		private ulong WriteDicRecord(ulong handle, ulong ownerHandle = 0)
 		{
-			return WriteRecord("DICTIONARY", "Dictionary", tmpHandle, ownerHandle);
+			return WriteRecord("DICTIONARY", "Dictionary", handle, ownerHandle);
 		}
 
-		private void WriteRecord(string type, ulong tmpHandle, ulong ownerHandle)
+		private void WriteRecord(string type, ulong handle, ulong ownerHandle)
 		{
 			StartRecord(type);
-			WriteHex16(ownerTag, tmpHandle);
+			WriteHex16(ownerTag, handle);
 			if (ownerHandle != 0)
 				WriteHex16(330, ownerHandle);
 		}
@@ -699,8 +699,7 @@ namespace CADImport.Export.DirectCADtoDXF
 				nw = 211;
 			else
 			{
-				int llws = CADConst.DXFLineWeights.Length;
-				for (int di = 1; di < llws; di++)
+				for (int di = 1; di < CADConst.DXFLineWeights.Length; di++)
 				{
 					if (nw < CADConst.DXFLineWeights[di])
 					{
@@ -720,16 +719,16 @@ namespace CADImport.Export.DirectCADtoDXF
 		}
 
 		/// <summary>
-		/// The colour index is negated when morZero is false, which is how a layer that is off is
+		/// The colour index is negated when visible is false, which is how a layer that is off is
 		/// stored. ByLayer writes nothing at all.
 		/// </summary>
-		private void WritePColor(Color color, bool morZero, int index)
+		private void WritePColor(Color color, bool visible, int index)
 		{
 			if (color != CADConst.clByLayer)
 			{
-				int imorZero = morZero ? 1 : -1;
+				int sign = visible ? 1 : -1;
 				int icolor = GetACICodeOrRGB(color);
-				WriteInt16(62 + index, imorZero * icolor);
+				WriteInt16(62 + index, sign * icolor);
 				if (Version >= DWGVersion.ACR2004)
 				{
 					// The true-colour group (420 + index) is added only when converting the index
@@ -814,10 +813,10 @@ namespace CADImport.Export.DirectCADtoDXF
 			WriteTableHeader(awu.Converter.GetSection(ConvSection.LTypes), CADConst.frq);
 			bool boolByLayer = false, boolByBlock = false;
 			CADLineType layerLine = new CADLineType();
-			CADGroup ltajs = awu.Converter.GetSection(ConvSection.LTypes);
+			CADGroup lineTypes = awu.Converter.GetSection(ConvSection.LTypes);
 			// The CADConst.frj line type is written first, and the loop below skips it, so it
 			// appears once and at the head of the table.
-			foreach (CADLineType lt in ltajs.Entities)
+			foreach (CADLineType lt in lineTypes.Entities)
 				if (lt.Name == CADConst.frj)
 				{
 					layerLine = lt;
@@ -825,7 +824,7 @@ namespace CADImport.Export.DirectCADtoDXF
 				}
 			if (layerLine.Name != null)
 				WriteRecordLType(layerLine, ref boolByLayer, ref boolByBlock);
-			foreach (CADLineType lt in ltajs.Entities)
+			foreach (CADLineType lt in lineTypes.Entities)
 			{
 				if (lt.Name != CADConst.frj)
 					WriteRecordLType(lt, ref boolByLayer, ref boolByBlock);
@@ -931,9 +930,9 @@ namespace CADImport.Export.DirectCADtoDXF
 			WriteTableHeader(null, BlockRecordName);
             WriteBlockRecord(awu.Layouts[0].PaperSpaceBlock, CADConst.frk);	// *model_space
 			CADBlock pBlock;
-			CADLayout l2 = GetPaperSpace();
-			if (l2 != null)
-				pBlock = l2.PaperSpaceBlock;
+			CADLayout paperSpace = GetPaperSpace();
+			if (paperSpace != null)
+				pBlock = paperSpace.PaperSpaceBlock;
 			else
 				pBlock = null;
 			WriteBlockRecord(pBlock, CADConst.frm);	// *paper_space
@@ -1300,7 +1299,7 @@ namespace CADImport.Export.DirectCADtoDXF
 		}
 
 		/// <summary>
-		/// Process each save block in source gents
+		/// Calls action for each block that is saved, with the name it is saved under.
 		/// </summary>
 		private void IterateBlockNames(BlockVisitor action)
 		{
@@ -1345,13 +1344,13 @@ namespace CADImport.Export.DirectCADtoDXF
                 block = emptyBlock;
 			WriteString(0, BlockRecordName);
 			ulong nid;
-            // One handle per block is kept in blokTable, so a block's BLOCK_RECORD and every later
-            // reference to it (GetHandle) use the same value. A null block maps to the shared
+            // One handle per block is kept in blockHandles, so a block's BLOCK_RECORD and every
+            // later reference to it (GetHandle) use the same value. A null block maps to the shared
             // emptyBlock.
-            if (!blokTable.TryGetValue(block, out nid))
+            if (!blockHandles.TryGetValue(block, out nid))
 			{
                 nid = NextHandle();
-                blokTable.Add(block, nid);
+                blockHandles.Add(block, nid);
 			}
 			WriteHex16(5, nid);
 			StartRecordSubClass("SymbolTableRecord");
@@ -1376,7 +1375,7 @@ namespace CADImport.Export.DirectCADtoDXF
 			WriteEntityBase(entity, key, "");
 		}
 
-		private void WriteXDicIDs(List<ulong> ids)
+		private void WriteReactors(List<ulong> ids)
 		{
 			if (ids.Count > 0)
 			{
@@ -1387,12 +1386,12 @@ namespace CADImport.Export.DirectCADtoDXF
 			}
 		}
 
-		private void WriteXDIC(ulong XDd)
+		private void WriteXDIC(ulong handle)
 		{
-			if (XDd > 0)
+			if (handle > 0)
 			{
 				WriteString(102, "{ACAD_XDICTIONARY");
-				WriteHex16(360, XDd);
+				WriteHex16(360, handle);
 				WriteString(102, "}");
 			}
 		}
@@ -1473,18 +1472,18 @@ namespace CADImport.Export.DirectCADtoDXF
 			sw.WriteLine(d.ToString(CADConst.fta));
 		}
 
-		private void WriteTableRecord(CADEntity entity, string iteml, string type, string name, int flag)
+		private void WriteTableRecord(CADEntity entity, string recordName, string type, string name, int flag)
 		{
-			WriteString(0, iteml);
+			WriteString(0, recordName);
 			WriteEntity(entity, 0);
 			StartRecordSubClass("SymbolTableRecord");
 			StartRecordSubClass(type + "TableRecord");
 			WriteString(2, EncodeString(name));
-			CADPenTableItem layFlag = entity as CADPenTableItem;
+			CADPenTableItem tableItem = entity as CADPenTableItem;
 			// A table item whose name contains "|" gets flag bit 16. A negative flag skips group
 			// 70 entirely.
-			if ((layFlag != null) && layFlag.aes != null &&
-				layFlag.aes.Contains("|"))
+			if ((tableItem != null) && tableItem.aes != null &&
+				tableItem.aes.Contains("|"))
 				flag = flag | 16;
 			if (flag >= 0)
 				WriteInt16(70, flag);
@@ -1604,8 +1603,8 @@ namespace CADImport.Export.DirectCADtoDXF
 			// This counts the 250-character chunks that go before the last piece. A 600-character
 			// value gives ceil(2.4) - 1 = 2 chunks plus the rest. A value of 250 characters or
 			// fewer gives 0 chunks, and an empty value gives -1, so the loop does not run.
-			int curStr = (int)Math.Ceiling((double)sValue.Length / MaxTextLength) - 1;
-			for (int i = 0; i < curStr; i++)
+			int chunkCount = (int)Math.Ceiling((double)sValue.Length / MaxTextLength) - 1;
+			for (int i = 0; i < chunkCount; i++)
 			{
 				// Chunks are cut from the collapsed text. Each escape sequence counts as one
 				// character there, so an escape is never split between two chunks.
@@ -1636,144 +1635,144 @@ namespace CADImport.Export.DirectCADtoDXF
 		{
 			// Comments are cut to 2049 characters for versions newer than ACR14, and 255
 			// otherwise.
-			int mLenth = version > DWGVersion.ACR14 ? 2049 : 255;
-			mLenth = Math.Min(comment.Length, mLenth);
-			dxfComment = comment.Substring(0, mLenth);
+			int maxLength = version > DWGVersion.ACR14 ? 2049 : 255;
+			maxLength = Math.Min(comment.Length, maxLength);
+			dxfComment = comment.Substring(0, maxLength);
 		}
 
-		private void WriteEntityObject(CADEntity CADEntity)
+		private void WriteEntityObject(CADEntity entity)
 		{
-			switch (CADEntity.EntType)
+			switch (entity.EntType)
 			{
 				case EntityType.Line:
-					WriteLine((CADLine)CADEntity);
+					WriteLine((CADLine)entity);
 					break;
 				case EntityType.MLine:
-					WriteMLine((CADMLine)CADEntity);
+					WriteMLine((CADMLine)entity);
 					break;
 				case EntityType.Point:
-					WritePointEntity((CADPoint)CADEntity);
+					WritePointEntity((CADPoint)entity);
 					break;
 				case EntityType.Solid:
 				case EntityType.Trace:
-					WriteSolid((CADSolid)CADEntity);
+					WriteSolid((CADSolid)entity);
 					break;
 				case EntityType.Circle:
-					WriteCircle((CADCircle)CADEntity);
+					WriteCircle((CADCircle)entity);
 					break;
 				case EntityType.Arc:
-					WriteArc((CADArc)CADEntity);
+					WriteArc((CADArc)entity);
 					break;
 				case EntityType.Ellipse:
-					WriteEllipse((CADEllipse)CADEntity);
+					WriteEllipse((CADEllipse)entity);
 					break;
 				case EntityType.Polyline:
 				case EntityType.LWPolyline:
 				case EntityType.DWGPolyline:
-					WritePolyline((CADPolyLine)CADEntity);
+					WritePolyline((CADPolyLine)entity);
 					// This returns instead of breaking, so the WriteExtendedData call below is
 					// skipped. WritePolyline writes the extended data itself, before the
 					// VERTEX/SEQEND records, and it would otherwise be written twice and after
 					// SEQEND.
 					return;
 				case EntityType.Spline:
-					WriteSpline((CADSpline)CADEntity);
+					WriteSpline((CADSpline)entity);
 					break;
 				case EntityType.Helix:
-					WriteHelix((CADHelix)CADEntity);
+					WriteHelix((CADHelix)entity);
 					break;
 				case EntityType.Insert:
 				case EntityType.MInsert:
-					WriteInsert((CADInsert)CADEntity);
+					WriteInsert((CADInsert)entity);
 					// This also returns instead of breaking. WriteInsert writes the extended data
 					// before the attributes and SEQEND, which keeps it attached to the INSERT.
 					return;
 				case EntityType.Text:
 				case EntityType.Attdef:
 				case EntityType.Attrib:
-					WriteText((CADText)CADEntity);
+					WriteText((CADText)entity);
 					break;
 				case EntityType.Shape:
-					WriteShape((CADShape)CADEntity);
+					WriteShape((CADShape)entity);
 					break;
 				case EntityType.MText:
-					WriteMText((CADMText)CADEntity);
+					WriteMText((CADMText)entity);
 					break;
 				case EntityType.Dimension:
-					WriteRecordDimension((CADDimension)CADEntity);
+					WriteRecordDimension((CADDimension)entity);
 					break;
 				case EntityType.DimensionArc:
-					WriteArcDimension((CADDimensionArc)CADEntity);
+					WriteArcDimension((CADDimensionArc)entity);
 					break;
 				case EntityType.DimensionRadialLarge:
-					WriteLargeRadialDimension((CADDimensionRadialLarge)CADEntity);
+					WriteLargeRadialDimension((CADDimensionRadialLarge)entity);
 					break;
 				case EntityType.Tolerance:
-					WriteTolerance((CADTolerance)CADEntity);
+					WriteTolerance((CADTolerance)entity);
 					break;
 				case EntityType._3DFace:
-					Write3Dface((CAD3dFace)CADEntity);
+					Write3Dface((CAD3dFace)entity);
 					break;
 				case EntityType.Leader:
-					WriteLeader((CADLeader)CADEntity);
+					WriteLeader((CADLeader)entity);
 					break;
 				case EntityType.Hatch:
 				case EntityType.PolyPolygon:
 				case EntityType.CurvePolygon:
 				case EntityType.GradientPolygon:
 				case EntityType.MPolygon:
-					WritePolygon((CADPolyPolygon)CADEntity);
+					WritePolygon((CADPolyPolygon)entity);
 					break;
 				case EntityType.Viewport:
-					WriteViewport((CADViewPort)CADEntity);
+					WriteViewport((CADViewPort)entity);
 					break;
 				case EntityType.Region:
 				case EntityType._3DSolid:
 				case EntityType.Body:
 				case EntityType.Proxy:
 				case EntityType.Surface:
-					WriteOleEntity(CADEntity.Entities);
+					WriteOleEntity(entity.Entities);
 					break;
 				case EntityType.FlatPoly:
-					WriteFlatPoly((FlatPoly)CADEntity);
+					WriteFlatPoly((FlatPoly)entity);
 					break;
 				case EntityType.FlatHatch:
-					WriteFlatHatch((FlatHatch)CADEntity);
+					WriteFlatHatch((FlatHatch)entity);
 					break;
 				case EntityType.ImageEnt:
 				case EntityType.Wipeout:
-					WriteImageWipeout((CADWipeout)CADEntity);
+					WriteImageWipeout((CADWipeout)entity);
 					break;
 				case EntityType.Ole2Frame:
-					WriteOle2Frame((CADOLE2Frame)CADEntity);
+					WriteOle2Frame((CADOLE2Frame)entity);
 					break;
 				case EntityType.Ray:
 				case EntityType.Xline:
-					WriteRay((CADRay)CADEntity);
+					WriteRay((CADRay)entity);
 					break;
 				case EntityType.Mesh:
-					WriteMesh((CADMesh)CADEntity);
+					WriteMesh((CADMesh)entity);
 					break;
 			}
 			// For every other entity, the extended data comes last, after all of the entity's own
 			// groups.
-			WriteExtendedData(CADEntity);
+			WriteExtendedData(entity);
 		}
 
-		private void WriteMesh(CADMesh aspic)
+		private void WriteMesh(CADMesh mesh)
 		{
-			WriteEntityHeader(aspic, DxfEntityNames[(int)aspic.EntType + 1]);
-			StartRecordSubClass(DxfSubClassNames[(int)aspic.EntType + 1]);
+			WriteEntityHeader(mesh, DxfEntityNames[(int)mesh.EntType + 1]);
+			StartRecordSubClass(DxfSubClassNames[(int)mesh.EntType + 1]);
 
 			WriteInt16(71, 2);
 			WriteInt16(72, 0);
 			WriteInt16(91, 0);
-			WriteInt16(92, aspic.Vertices.Count);
-			for (int i = 0; i < aspic.Vertices.Count; i++)
-				WritePoint(10, aspic.Vertices[i]);
-			WriteInt16(93, aspic.VertexIndices.Count);
-			for (int i = 0; i < aspic.VertexIndices.Count; i++)
-				WriteInt16(90, aspic.VertexIndices[i]);
+			WriteInt16(92, mesh.Vertices.Count);
+			for (int i = 0; i < mesh.Vertices.Count; i++)
+				WritePoint(10, mesh.Vertices[i]);
+			WriteInt16(93, mesh.VertexIndices.Count);
+			for (int i = 0; i < mesh.VertexIndices.Count; i++)
+				WriteInt16(90, mesh.VertexIndices[i]);
 		}
 
 		private void WriteTolerance(CADTolerance cADPlotEntity)
@@ -1785,7 +1784,7 @@ namespace CADImport.Export.DirectCADtoDXF
 			if (cADPlotEntity.HasSecond)
 				WritePoint(11, cADPlotEntity.Point1);
 			WriteExtrusionIf(cADPlotEntity.Extrusion);
-			WriteString(1001, "ACAD");
+			WriteString(1001, AcadAppName);
 			WriteString(1000, "DSTYLE");
 			WriteString(1002, "{");
 			WriteInt16(1070, 176);
@@ -1813,7 +1812,7 @@ namespace CADImport.Export.DirectCADtoDXF
 				// A block that has not been registered by WriteBlockRecord gives 0. Callers treat
 				// 0 as "no reference" and skip the group, so block records must be written before
 				// anything that refers to blocks.
-				if (!blokTable.TryGetValue((CADBlock)cADEntity, out ret))
+				if (!blockHandles.TryGetValue((CADBlock)cADEntity, out ret))
 					ret = 0;
 				return ret;
 			}
@@ -1910,7 +1909,7 @@ namespace CADImport.Export.DirectCADtoDXF
 			// type in CADConst.fsn.
 			WriteString(0, CADConst.fsm[Array.IndexOf(CADConst.fsn, ro.GetType())]);
 			WriteHex16(5, ro.adn);
-			WriteXDicIDs(ro.cnm);
+			WriteReactors(ro.cnm);
 			WriteXDIC(ro.ads);
 			// The 330 owner group is written only when there is an owner handle.
 			if (ro.cnl > 0)
@@ -2052,18 +2051,18 @@ namespace CADImport.Export.DirectCADtoDXF
 			}
 		}
 
-		private void WriteExtendedData(CADEntity gents)
+		private void WriteExtendedData(CADEntity entity)
 		{
 			// Each app name (1001) is written only when that app has records. The codes skipped
 			// below are never copied from stored extended data.
-			for (int i = 0; i < gents.ExtendedData.Count; i++)
+			for (int i = 0; i < entity.ExtendedData.Count; i++)
 			{
-				Xtome xdxf = gents.adv[i];
-				if (xdxf.Records.Count > 0)
-					WriteString(1001, EncodeString(xdxf.Name));
-				for (int j = 0; j < xdxf.fvf.Count; j++)
+				Xtome tome = entity.adv[i];
+				if (tome.Records.Count > 0)
+					WriteString(1001, EncodeString(tome.Name));
+				for (int j = 0; j < tome.fvf.Count; j++)
 				{
-					Xdata xdata = xdxf.fvf[j];
+					Xdata xdata = tome.fvf[j];
 					switch (xdata.fvj)
 					{
 						case 1001:
@@ -2134,43 +2133,43 @@ namespace CADImport.Export.DirectCADtoDXF
 
 		private bool WriteFlatHatch(FlatHatch cADFlatHatch)
 		{
-			int KP = 0;
-			int cid;
+			int firstPoint = 0;
+			int pointCount;
 			// Counts is a flat list: a boundary count, then one point count for each boundary,
 			// repeated for each hatch. The inner reads move i forward, and a boundary count of 0
 			// ends the list.
 			for (int i = 0; i < cADFlatHatch.Counts.Count; )
 			{
-				int vl = cADFlatHatch.Counts[i];
+				int boundaryCount = cADFlatHatch.Counts[i];
 				i++;
-				if (vl == 0) break;
+				if (boundaryCount == 0) break;
 				WritePlotEntity(cADFlatHatch);
 				WritePoint(10, new DPoint(0, 0, 0));
 				WritePoint(210, new DPoint(0, 0, 1));
 				WriteString(2, "SOLID");
 				WriteInt16(70, 1);
 				WriteInt16(71, 0);
-				WriteInt16(91, vl);
-				for (int ik = 0; ik < vl; ik++)
+				WriteInt16(91, boundaryCount);
+				for (int ik = 0; ik < boundaryCount; ik++)
 				{
 					WriteInt16(92, 1);
-					cid = cADFlatHatch.Counts[i];
+					pointCount = cADFlatHatch.Counts[i];
 					i++;
-					WriteInt16(93, cid);
-					for (int ii = KP + 1; ii < KP + cid; ii++)
+					WriteInt16(93, pointCount);
+					for (int ii = firstPoint + 1; ii < firstPoint + pointCount; ii++)
 					{
 						WriteInt16(72, 1);
 						WritePoint2D(10, cADFlatHatch.GetXY(ii - 1));
 						WritePoint2D(11, cADFlatHatch.GetXY(ii));
 					}
 					WriteInt16(72, 1);
-					WritePoint2D(10, cADFlatHatch.GetXY(KP + cid - 1));
-					WritePoint2D(11, cADFlatHatch.GetXY(KP));
+					WritePoint2D(10, cADFlatHatch.GetXY(firstPoint + pointCount - 1));
+					WritePoint2D(11, cADFlatHatch.GetXY(firstPoint));
 					WriteInt16(97, 0);
 
-					// KP moves through GetXY by each boundary's point count, so points are shared
-					// across all hatches in order.
-					KP = KP + cid;
+					// firstPoint moves through GetXY by each boundary's point count, so points are
+					// shared across all hatches in order.
+					firstPoint = firstPoint + pointCount;
 				}
 				WriteInt16(75, 0);
 				WriteInt16(76, 1);
@@ -2181,38 +2180,38 @@ namespace CADImport.Export.DirectCADtoDXF
 
 		private bool WriteFlatPoly(FlatPoly cADFlatPoly)
 		{
-			int KP = 0;
+			int firstPoint = 0;
 			for (int i = 0; i < cADFlatPoly.Counts.Count; i++)
 			{
-				int vl = cADFlatPoly.Counts[i];
+				int pointCount = cADFlatPoly.Counts[i];
 				// Runs of 3 or more points become polylines and runs of 2 become LINE. Shorter
-				// runs write nothing but still move KP forward past their points.
-				if (vl > 2)
+				// runs write nothing but still move firstPoint forward past their points.
+				if (pointCount > 2)
 				{
 					WritePlotEntity(cADFlatPoly);
-					WriteInt16(90, vl);
-					for (int ij = KP; ij < KP + vl; ij++)
+					WriteInt16(90, pointCount);
+					for (int ij = firstPoint; ij < firstPoint + pointCount; ij++)
 						WritePoint2D(10, cADFlatPoly.GetXY(ij));
 				}
-				else if (vl == 2)
+				else if (pointCount == 2)
 				{
 					WritePlotEntity(cADFlatPoly, "LINE", "Line");
-					WritePoint2D(10, cADFlatPoly.GetXY(KP));
-					WritePoint2D(11, cADFlatPoly.GetXY(KP + 1));
+					WritePoint2D(10, cADFlatPoly.GetXY(firstPoint));
+					WritePoint2D(11, cADFlatPoly.GetXY(firstPoint + 1));
 				}
-				KP = KP + vl;
+				firstPoint = firstPoint + pointCount;
 			}
 			return true;
 		}
 
-		private bool WriteOleEntity(CADEntityCollection ee)
+		private bool WriteOleEntity(CADEntityCollection entities)
 		{
-			for (int i = 0; i < ee.Count; i++)
+			for (int i = 0; i < entities.Count; i++)
 			{
-				if (ee[i] is CADPolyLine)
-					WritePolyline((CADPolyLine)ee[i]);
+				if (entities[i] is CADPolyLine)
+					WritePolyline((CADPolyLine)entities[i]);
 				else
-					WriteEntityObject(ee[i]);
+					WriteEntityObject(entities[i]);
 			}
 			return true;
 		}
@@ -2375,7 +2374,7 @@ namespace CADImport.Export.DirectCADtoDXF
 				((CADGradientPolygon)cADPolygon).GradientName != string.Empty);
 		}
 
-		private void WriteBoundary(CAD2DBoundaryList boundary, ref bool numFix, bool boolArc)
+		private void WriteBoundary(CAD2DBoundaryList boundary, ref bool numFix, bool isMPolygon)
 		{
 			WriteInt16(92, boundary.ddp);
 			// This sets numFix once any boundary has bit 4 set. It is never cleared again.
@@ -2388,7 +2387,7 @@ namespace CADImport.Export.DirectCADtoDXF
 				bool bulge = cADPoly.Bulges != null;
 				if (bulge)
 					bulge = cADPoly.Bulges.Count > 0;
-				if (boolArc)
+				if (isMPolygon)
 				{
 					WriteInt16(73, 1);
 					WriteInt16(72, bulge ? 1 : 0);
@@ -2405,8 +2404,8 @@ namespace CADImport.Export.DirectCADtoDXF
 					if (bulge)
 						WriteDouble(42, Convert.ToDouble(cADPoly.dcx[i]));
 				}
-				// For MPOLYGON (boolArc), the polyline boundary gets no 97 source-object count.
-				if (!boolArc)
+				// For an MPOLYGON, the polyline boundary gets no 97 source-object count.
+				if (!isMPolygon)
 				{
 					WriteInt16(97, 0);
 					return;
@@ -2578,7 +2577,7 @@ namespace CADImport.Export.DirectCADtoDXF
 			return true;
 		}
 
-		private bool WriteStandartDimension(CADDimension cADDim)
+		private bool WriteStandardDimension(CADDimension cADDim)
 		{
 			// A dimension without a block writes nothing, and callers stop as well.
 			if (cADDim.Block == null) return false;
@@ -2601,7 +2600,7 @@ namespace CADImport.Export.DirectCADtoDXF
 		private bool WriteRecordDimension(CADDimension cADDimension)
 		{
 			string[] tDim = new string[] { "Aligned", "Aligned", "2LineAngular", "Diametric", "Radial", "3PointAngular", "Ordinate" };
-			if (!WriteStandartDimension(cADDimension))
+			if (!WriteStandardDimension(cADDimension))
 				return false;
 			// The low five bits of Flags choose the dimension subtype. Only values 0..6 get a
 			// subclass from tDim, and type 9 gets RadialDimensionLarge in its own case.
@@ -2646,7 +2645,7 @@ namespace CADImport.Export.DirectCADtoDXF
 
 		private bool WriteArcDimension(CADDimensionArc cADDimensionArc)
 		{
-			if (!WriteStandartDimension(cADDimensionArc))
+			if (!WriteStandardDimension(cADDimensionArc))
 				return false;
 			StartRecordSubClass("ArcDimension");
 			WritePoint(13, cADDimensionArc.LinDefPoint1);
@@ -2658,15 +2657,15 @@ namespace CADImport.Export.DirectCADtoDXF
 			return true;
 		}
 
-		private bool WriteLargeRadialDimension(CADDimensionRadialLarge cADDimensionArc)
+		private bool WriteLargeRadialDimension(CADDimensionRadialLarge cADDimensionRadialLarge)
 		{
-			if (!WriteStandartDimension(cADDimensionArc))
+			if (!WriteStandardDimension(cADDimensionRadialLarge))
 				return false;
 			StartRecordSubClass("RadialDimensionLarge");
-			WritePoint(13, cADDimensionArc.LinDefPoint1);
-			WritePoint(14, cADDimensionArc.LinDefPoint2);
-			WritePoint(15, cADDimensionArc.RadDefPoint);
-			WriteDouble(40, cADDimensionArc.LeaderLength);
+			WritePoint(13, cADDimensionRadialLarge.LinDefPoint1);
+			WritePoint(14, cADDimensionRadialLarge.LinDefPoint2);
+			WritePoint(15, cADDimensionRadialLarge.RadDefPoint);
+			WriteDouble(40, cADDimensionRadialLarge.LeaderLength);
 			return true;
 		}
 
